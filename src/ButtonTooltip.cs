@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class ButtonTooltip : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+{
+    [SerializeField] GameObject buttonTooltip;
+
+    public string text;
+
+    public void OnPointerEnter(PointerEventData eventData)
+    {
+        buttonTooltip.GetComponentInChildren<Text>().text = text;
+        buttonTooltip.SetActive(true);
+    }
+
+    public void OnPointerExit(PointerEventData eventData)
+    {
+        buttonTooltip.SetActive(false);
+    }
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum CapturePointOwner
+{
+    Start, Noone, Green, Blue, Red, Contested
+}

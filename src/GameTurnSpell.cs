@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameTurnSpell
+{
+    public string spellPrefabName;
+
+    public int secNum;
+}

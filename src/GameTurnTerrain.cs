@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameTurnTerrain
+{
+    public Enums.Tag check;
+
+    public int num;
+}

@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SandstormSpell : MonoBehaviour
+{
+    [SerializeField] private Spell spell;
+    private FInt durationLimit;
+    private FInt durationTimer = FInt._0;
+    private FInt z;
+    private int section;
+
+    private TerrainSection terrainSection;
+    private SpellTracker spellTracker;
+    private TerrainManager terrainManager;
+    private AudioManager audioManager;
+    private AudioSource audioSource;
+
+    private void Start()
+    {
+        spellTracker = GameObject.Find("/SpellOrganizer").GetComponent<SpellTracker>();
+        terrainManager = GameObject.Find("/TerrainManager").GetComponent<TerrainManager>();
+        audioManager = GameObject.Find("/Audio").GetComponent<AudioManager>();
+        audioSource = GetComponent<AudioSource>();
+        durationLimit = FInt.Create(spell.spellDurationOrRate);
+
+        z = FInt.Create(transform.parent.localRotation.eulerAngles.z);
+        section = terrainManager.CheckSection(z);
+        terrainManager.terrain_SandStorm[section] = true;
+        terrainSection = terrainManager.transform.GetChild(section).GetComponentInChildren<TerrainSection>();
+        terrainManager.terrainSections[section].TerrainDefenseOn(2);  // buff defense
+        spellTracker.sandstormSpells.Add(this);
+    }
+
+    public void GameUpdate()
+    {
+        audioManager.SpellSound(z, audioSource);
+
+        durationTimer += FInt.TIME_STEP;
+        if (durationTimer > durationLimit)
+        {
+            terrainManager.terrain_SandStorm[section] = false;
+            terrainSection.ChangeTerrainType(Enums.Tag.Yellow);
+            terrainSection.TerrainDefenseOff();
+            terrainManager.terrainSections[section].TerrainDefenseOn(2);  // placed back to desert (not 2x)
+            spellTracker.sandstormSpells.Remove(this);
+            Destroy(transform.parent.gameObject);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class SkyRotation : MonoBehaviour {
+    FInt z;
+    FInt speed;
+    // Start is called before the first frame update
+    void Start() {
+        z = FInt.Create(0d);
+        speed = FInt.Create(1d);
+    }
+
+    public void GameUpdate() {
+        
+        rotateUnitClockwise(speed);
+        
+    }
+
+    void rotateUnitClockwise(FInt speed) {
+        z -= FInt.TIME_STEP * speed;
+        if (z < FInt._0) {
+            z = FInt._360;
+        }
+    }
+
+    public void DisplayUpdate() {
+        transform.localRotation = Quaternion.Euler(0, 0, (float)z.ToDouble());
+    }
+}
