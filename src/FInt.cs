@@ -48,6 +48,7 @@ public struct FInt : IEquatable<FInt>, IComparable<FInt>
     public static FInt operator -(FInt a, FInt b) { return FromRaw(a.RawValue - b.RawValue); }
     public static FInt operator -(FInt a) { return FromRaw(-a.RawValue); }
     public static FInt operator *(FInt a, FInt b) { return FromRaw((long)(((Int128)a.RawValue * b.RawValue) >> SHIFT)); }
+    public static FInt operator *(FInt a, int b) { return FromRaw(a.RawValue * b); }
     public static FInt operator /(FInt a, FInt b) { return FromRaw((long)(((Int128)a.RawValue << SHIFT) / b.RawValue)); }
 
     public static bool operator ==(FInt a, FInt b) { return a.RawValue == b.RawValue; }
