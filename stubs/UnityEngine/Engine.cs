@@ -168,6 +168,9 @@ namespace UnityEngine
         {
             data = Data(data);
             data.pointerDrag ??= Dispatch.HandlerOf<IDragHandler>(target);
+            // What the pointer is over now, as Unity's EventSystem fills it on every drag event
+            GameObject over = Array.Find(Runtime.pointerObjects, go => Object.Alive(go) && go.activeInHierarchy);
+            if (over is not null) data.pointerCurrentRaycast = new RaycastResult { gameObject = over };
             return data;
         }
     }
