@@ -10,8 +10,8 @@ public class ButtonTooltip : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        buttonTooltip.GetComponentInChildren<Text>().text = text;
         buttonTooltip.SetActive(true);
+        buttonTooltip.GetComponentInChildren<Text>().text = text;
     }
 
     public void OnPointerExit(PointerEventData eventData)

@@ -287,12 +287,18 @@ namespace Photon.Pun
                 return true;
             }
             if (room != currentRoom || state != State.Joined) return false;
-            Enqueue(() =>
-            {
-                room.CustomProperties.MergeStripNulls(props);
-                Call<IInRoomCallbacks>(c => c.OnRoomPropertiesUpdate(props));
-            });
+            Enqueue(() => RoomPropertiesChanged(room, props));
             return true;
+        }
+
+        // Online, as the server hands it on: the room's properties change, then OnRoomPropertiesUpdate; with
+        // AutomaticallySyncScene a client that is not the master loads the master's scene ("curScn")
+        internal static void RoomPropertiesChanged(Room room, Hashtable props)
+        {
+            room.CustomProperties.MergeStripNulls(props);
+            Call<IInRoomCallbacks>(c => c.OnRoomPropertiesUpdate(props));
+            if (room == currentRoom && AutomaticallySyncScene && !IsMasterClient && props["curScn"] is int scene)
+                SceneManager.LoadScene(scene);
         }
 
         internal static bool SetPlayerProperties(Player player, Hashtable props)

@@ -8,6 +8,7 @@
 //   Player creator = r.Players[1];                            // JoinRandomRoom({"b",0}, 3) now finds it
 //   Player p = PhotonStandIn.JoinRemotePlayer(new Hashtable { { "commander", 1 } });  // into the local player's room
 //   PhotonStandIn.SetRemotePlayerProperties(p, new Hashtable { { "commander", 2 } });
+//   PhotonStandIn.SetRemoteRoomProperties(creator, new Hashtable { { "curScn", 1 } });  // the master loads the game scene
 //   PhotonStandIn.ReceiveEvent(p, 1, content);  PhotonStandIn.ReceiveRpc(p, view, "RPC_StartTimer");
 //   PhotonStandIn.RemoteInstantiate(p, "PhotonPlayer", pos, rot);  PhotonStandIn.RemoveRemotePlayer(p);
 //   PhotonStandIn.SentEvents / SentRpcs / SentChatMessages    // what the local client sent to the others
@@ -120,6 +121,17 @@ namespace Photon.Pun
             player.CustomProperties.MergeStripNulls(changed);
             if (player.room != null && player.room == PhotonNetwork.CurrentRoom)
                 PhotonNetwork.Enqueue(() => PhotonNetwork.Call<IInRoomCallbacks>(c => c.OnPlayerPropertiesUpdate(player, changed)));
+        }
+
+        /// <summary>That player sets its room's properties (as the master loading a level sets "curScn"):
+        /// OnRoomPropertiesUpdate next frame (if it is the local player's room).</summary>
+        public static void SetRemoteRoomProperties(Player player, Hashtable properties)
+        {
+            Hashtable changed = properties.Copy();
+            if (player.room != null && player.room == PhotonNetwork.CurrentRoom)
+                PhotonNetwork.Enqueue(() => PhotonNetwork.RoomPropertiesChanged(player.room, changed));
+            else if (player.room != null)
+                player.room.CustomProperties.MergeStripNulls(changed);
         }
 
         /// <summary>That player leaves its room: its objects are destroyed and OnPlayerLeftRoom (then
