@@ -288,4 +288,40 @@ public class LockstepTests
         Assert.InRange(player.gameTurnLength, 21, 24);
         Assert.Empty(Engine.Errors);
     }
+    [Fact]
+    public void Lockstep_JoinerLoadsTheMastersSceneAndNeverSendsLag()
+    {
+        HostGame.Setup();
+        Room room = PhotonStandIn.CreateRemoteRoom("Open", new Hashtable { { "g", 0 }, { "b", 1 }, { "r", 0 } });
+        HostGame.LoadMainMenu();
+        HostGame.Click("/Canvas/MainPanel/NatureButton");
+        HostGame.Click("/Canvas/MultiplayerPanel/QuickStartButton");
+        Until(() => PhotonNetwork.InRoom);
+        blue = room.Players[1];
+        red = PhotonStandIn.JoinRemotePlayer(new Hashtable { { "commander", 2 } });
+        // The master's LoadLevel: the room's scene property brings the joiner along
+        PhotonStandIn.SetRemoteRoomProperties(blue, new Hashtable { { "curScn", 1 } });
+        Until(() => Engine.CurrentSceneIndex == 1);
+        Engine.Frame();
+        Assert.False(PhotonNetwork.IsMasterClient);
+        Assert.DoesNotContain(PhotonStandIn.SentRpcs, r => r.Method == "RPC_SetupSeed");
+        LoadingReady(blue, 1);
+        LoadingReady(red, 2);
+        Until(() => HostGame.Player != null && HostGame.Player.gameTurn == 1);
+        PhotonPlayerManager player = HostGame.Player;
+        answered = 0;
+        Play(player, 12 * 2);
+
+        // Waiting on late answers counts lag, but only the master asks the others to slow down
+        long late = player.gameTurn + 1;
+        answered = late;
+        Until(() => player.lagCount > 0, 60);
+        StandInsTurn(late);
+        StandInsTurn(late + 1);
+        answered = late + 1;
+        Until(() => player.gameTurn == late + 2, 20);
+        Assert.Equal(0, (int)SentTurn(1, late + 2)[8]);
+        Assert.True(player.lagCount > 0);
+        Assert.Empty(Engine.Errors);
+    }
 }
