@@ -78,6 +78,28 @@ public static class HostScenes
         return slider;
     }
 
+    // The volume, resolution and fullscreen settings (the main menu's options and the game's settings menu)
+    static void AddOptionsMenu(GameObject panel)
+    {
+        OptionsMenu options = panel.AddComponent<OptionsMenu>();
+        options.audioMixer = Mixer;
+        options.resolutionDropdown = NewDropdown("ResolutionDropdown", panel);
+        options.resolutionDropdown.onValueChanged.AddListener(options.SetResolution);
+        options.fullscreenToggle = UI("FullscreenToggle", panel).AddComponent<Toggle>();
+        options.fullscreenToggle.onValueChanged.AddListener(options.SetFullscreen);
+        Slider master = NewSlider("MasterSlider", panel, 0.0001f, 1f, 1f);
+        master.onValueChanged.AddListener(options.SetMasterVolume);
+        Slider music = NewSlider("MusicSlider", panel, 0.0001f, 1f, 1f);
+        music.onValueChanged.AddListener(options.SetMusicVolume);
+        Slider sfx = NewSlider("SfxSlider", panel, 0.0001f, 1f, 1f);
+        sfx.onValueChanged.AddListener(options.SetSfxVolume);
+        Set(options, "masterSlider", master);
+        Set(options, "musicSlider", music);
+        Set(options, "sfxSlider", sfx);
+        Btn("ApplyButton", panel, options.ApplyResolution, "Apply");
+        Btn("BackButton", panel, () => panel.SetActive(false), "Back");
+    }
+
     static Dropdown NewDropdown(string name, GameObject parent, params string[] options)
     {
         GameObject go = UI(name, parent);
@@ -212,23 +234,7 @@ public static class HostScenes
         // Options
         GameObject optionsPanel = UI("OptionsMenu", canvas, false);
         optionsPanel.AddComponent<Image>();
-        OptionsMenu options = optionsPanel.AddComponent<OptionsMenu>();
-        options.audioMixer = Mixer;
-        options.resolutionDropdown = NewDropdown("ResolutionDropdown", optionsPanel);
-        options.resolutionDropdown.onValueChanged.AddListener(options.SetResolution);
-        options.fullscreenToggle = UI("FullscreenToggle", optionsPanel).AddComponent<Toggle>();
-        options.fullscreenToggle.onValueChanged.AddListener(options.SetFullscreen);
-        Slider master = NewSlider("MasterSlider", optionsPanel, 0.0001f, 1f, 1f);
-        master.onValueChanged.AddListener(options.SetMasterVolume);
-        Slider musicSlider = NewSlider("MusicSlider", optionsPanel, 0.0001f, 1f, 1f);
-        musicSlider.onValueChanged.AddListener(options.SetMusicVolume);
-        Slider sfx = NewSlider("SfxSlider", optionsPanel, 0.0001f, 1f, 1f);
-        sfx.onValueChanged.AddListener(options.SetSfxVolume);
-        Set(options, "masterSlider", master);
-        Set(options, "musicSlider", musicSlider);
-        Set(options, "sfxSlider", sfx);
-        Btn("ApplyButton", optionsPanel, options.ApplyResolution, "Apply");
-        Btn("BackButton", optionsPanel, () => optionsPanel.SetActive(false), "Back");
+        AddOptionsMenu(optionsPanel);
         Btn("OptionsButton", mainPanel, () => optionsPanel.SetActive(true), "Options");
         Btn("QuitButton", mainPanel, mainMenu.QuitGame, "Quit");
 
@@ -546,23 +552,7 @@ public static class HostScenes
         Btn("YesButton", quitMenu, menuManager.QuitToDesktop, "Yes");
         Btn("NoButton", quitMenu, () => quitMenu.SetActive(false), "No");
 
-        OptionsMenu settings = settingsMenu.AddComponent<OptionsMenu>();
-        settings.audioMixer = Mixer;
-        settings.resolutionDropdown = NewDropdown("ResolutionDropdown", settingsMenu);
-        settings.resolutionDropdown.onValueChanged.AddListener(settings.SetResolution);
-        settings.fullscreenToggle = UI("FullscreenToggle", settingsMenu).AddComponent<Toggle>();
-        settings.fullscreenToggle.onValueChanged.AddListener(settings.SetFullscreen);
-        Slider master = NewSlider("MasterSlider", settingsMenu, 0.0001f, 1f, 1f);
-        master.onValueChanged.AddListener(settings.SetMasterVolume);
-        Slider music = NewSlider("MusicSlider", settingsMenu, 0.0001f, 1f, 1f);
-        music.onValueChanged.AddListener(settings.SetMusicVolume);
-        Slider sfx = NewSlider("SfxSlider", settingsMenu, 0.0001f, 1f, 1f);
-        sfx.onValueChanged.AddListener(settings.SetSfxVolume);
-        Set(settings, "masterSlider", master);
-        Set(settings, "musicSlider", music);
-        Set(settings, "sfxSlider", sfx);
-        Btn("ApplyButton", settingsMenu, settings.ApplyResolution, "Apply");
-        Btn("BackButton", settingsMenu, () => settingsMenu.SetActive(false), "Back");
+        AddOptionsMenu(settingsMenu);
 
         GameObject gameOver = UI("GameOverMenu", canvas, false);
         Image gameOverBackground = gameOver.AddComponent<Image>();
