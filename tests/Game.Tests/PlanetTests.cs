@@ -162,6 +162,52 @@ public class PlanetTests
         Assert.Empty(Engine.Errors);
     }
 
+    // A unit of a commander placed on the planet as the waves do, at angle z
+    static UnitStats Place(int commander, int z)
+    {
+        Unit unit = HostGame.Commanders[commander].commanderUnits[0];
+        PoolManager.instance.SpawnUnitFromPool(unit.unitPrefab, unit, commander, true, 36, z);
+        return Units(commander).Last();
+    }
+
+    [Fact]
+    public void SpellKinds_AvalancheHitsAllButFrost_EntangleStunsAllButNatureWithItsIcon()
+    {
+        StartGame(1, 0);
+        PhotonPlayerSpells spells = HostGame.Player.GetComponent<PhotonPlayerSpells>();
+        UnitStats green = Place(0, 157), blue = Place(1, 157), red = Place(2, 157);        // section 10
+        UnitStats entangledRed = Place(2, 202), entangledGreen = Place(0, 202);          // section 13
+        Engine.Frame();
+
+        spells.ActuallyCastSpell(new GameTurnSpell { spellPrefabName = "Avalanche", secNum = 10 });
+        spells.ActuallyCastSpell(new GameTurnSpell { spellPrefabName = "Entangle", secNum = 13 });
+        HostGame.Play(0.1f);
+        Assert.True(entangledRed.stunned);
+        Assert.True(HostGame.Field<SpriteRenderer>(entangledRed.buffDisplay, "stunIcon").enabled);
+        Assert.False(entangledGreen.stunned);
+        Assert.False(green.isDead);
+
+        HostGame.Play(2.2f);  // the avalanche lands when its 2 s have run
+        Assert.True(green.isDead);
+        Assert.True(red.isDead);
+        Assert.False(blue.isDead);
+        Assert.Empty(HostGame.Find<SpellTracker>("/SpellOrganizer").avalancheSpells);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void KillReward_ADestroyedSentryPaysTheCommanderWhoseUnitDestroyedIt()
+    {
+        StartGame(1, 0);
+        UnitStats redSentry = HostGame.Find<PoolManager>("/PoolManager").GetUnitDictionary().Values.SelectMany(q => q)
+            .Select(u => u.GetComponentInChildren<UnitStats>()).First(u => u.isSentry && u.CompareTag("RedUnit"));
+        FInt before = HostGame.Resources.GetResourceAmount(1);
+        redSentry.TakeDamage(redSentry.currentHealth, Enums.Tag.Blue);
+        Assert.True(redSentry.isDead);
+        Assert.Equal(before + FInt.Create(100), HostGame.Resources.GetResourceAmount(1));
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void AdvanceEra_PaysOnlyAboveCost_Researches_RaisesEraTwoTurnsAfterSent_UnlocksAndOffersNext()
     {
