@@ -67,7 +67,7 @@ public class SinglePlayerAi : MonoBehaviour
             {
                 claimTime[c] -= FInt.TIME_STEP;
             }
-            else
+            else if (!CrossSceneStaticInfo.tutorialInProgress)
             {
                 ClaimTerrain(c);
             }

@@ -428,6 +428,9 @@ public class InterfaceTests
         Assert.True(HostGame.BuyUnit(1, false));
         Assert.Equal(3, tutorial.tutorialStep);
         Assert.False(Shown("/Canvas/TutorialPanel/DoubleArrow"));
+        // The AI's claims don't end the step: only the player's own claim does
+        HostGame.Play(10f);
+        Assert.Equal(3, tutorial.tutorialStep);
         Assert.True(HostGame.CastSpell(0, 0));
         HostGame.Play(0.5f);
         Assert.Equal(4, tutorial.tutorialStep);
