@@ -96,6 +96,7 @@ public static class HostPrefabs
         Engine.SetField(healthBar, "fill", fill.transform);
         Engine.SetField(healthBar, "fillSr", fill);
         Engine.SetField(healthBar, "backgroundSr", background);
+        healthBarObject.SetActive(false);  // hidden until the unit is hurt
 
         GameObject buffs = Child(unit, "Buffs");
         buffs.transform.localPosition = new Vector3(0, 1.5f, 0);

@@ -94,6 +94,7 @@ namespace UnityEngine
         // Depth first, self first, in hierarchy order; inactive objects only with includeInactive.
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
+            if (!includeInactive && !activeInHierarchy) return GetComponent<T>();  // Unity searches the object itself, active or not
             foreach (GameObject go in Runtime.Walk(this, includeInactive))
                 foreach (Component c in go.components) if (c is T t) return t;
             return default;

@@ -164,7 +164,9 @@ public class UnitTests
         HostGame.StartSinglePlayer(0);
         UnitManager green = Spawn(0, 1, 40, false);  // towards Fire
         UnitManager red = Spawn(2, 1, 52, true);     // towards Nature
+        GameObject redBar = red.transform.Find("HealthBar").gameObject;
         Engine.RunFrames(2);
+        Assert.False(redBar.activeSelf);  // whole: no health bar
         Assert.Equal(Enums.CombatState.Marching, green.combatState);  // 12 degrees apart: beyond the radar's 6
 
         Engine.RunSeconds(1);
@@ -174,11 +176,14 @@ public class UnitTests
         Assert.True(Stats(green).isDead);
         Assert.False(green.transform.parent.gameObject.activeSelf);
         Assert.InRange(Stats(red).currentHealth, 1, 99);
+        Assert.True(redBar.activeSelf);  // hurt: the bar shows health/max
+        Assert.Equal(Stats(red).currentHealth / (float)Stats(red).startingHealth, redBar.transform.Find("Fill").localScale.x, 3);
         Assert.Equal(Enums.CombatState.Marching, red.combatState);
         Assert.Equal(0, HostGame.LivingUnits(0));
 
         Assert.Same(green, Spawn(0, 1, 40, false));  // the dead one comes back from the pool, whole
         Assert.Equal(100, Stats(green).currentHealth);
+        Assert.False(green.transform.Find("HealthBar").gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 
