@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public class MainMenu : MonoBehaviour
 {
@@ -8,6 +9,7 @@ public class MainMenu : MonoBehaviour
     [SerializeField] private SkillInventory spellSelection;
     [SerializeField] private SkillInventory passiveLoadout;
     [SerializeField] private SkillInventory passiveSelection;
+    [SerializeField] private Dropdown difficultyDropdown;
 
     private SkillSlot draggedSlot;
     private bool draggingSpell;
@@ -31,6 +33,7 @@ public class MainMenu : MonoBehaviour
     private void Start()
     {
         SelectCommander(CrossSceneStaticInfo.CommanderSelection);
+        difficultyDropdown.value = CrossSceneStaticInfo.singlePlayerDifficulty;
     }
 
     public void QuitGame()
@@ -94,7 +97,7 @@ public class MainMenu : MonoBehaviour
 
     private void BeginDragSpell(SkillSlot skillSlot)
     {
-        if (skillSlot.spell != null)
+        if (skillSlot.spell != null && !Mandatory(spellLoadout, skillSlot, 5))
         {
             draggedSlot = skillSlot;
             draggingSpell = true;
@@ -103,7 +106,7 @@ public class MainMenu : MonoBehaviour
 
     private void BeginDragPassive(SkillSlot skillSlot)
     {
-        if (skillSlot.passive != null)
+        if (skillSlot.passive != null && !Mandatory(passiveLoadout, skillSlot, 3))
         {
             draggedSlot = skillSlot;
             draggingSpell = false;
@@ -112,7 +115,7 @@ public class MainMenu : MonoBehaviour
 
     private void DropSpell(SkillSlot skillSlot)
     {
-        if (draggedSlot != null && draggingSpell)
+        if (draggedSlot != null && draggingSpell && !Mandatory(spellLoadout, skillSlot, 5))
         {
             Spell spell = skillSlot.spell;
             skillSlot.spell = draggedSlot.spell;
@@ -122,7 +125,7 @@ public class MainMenu : MonoBehaviour
 
     private void DropPassive(SkillSlot skillSlot)
     {
-        if (draggedSlot != null && !draggingSpell)
+        if (draggedSlot != null && !draggingSpell && !Mandatory(passiveLoadout, skillSlot, 3))
         {
             Passive passive = skillSlot.passive;
             skillSlot.passive = draggedSlot.passive;
@@ -133,5 +136,12 @@ public class MainMenu : MonoBehaviour
     private void EndDrag(SkillSlot skillSlot)
     {
         draggedSlot = null;
+    }
+
+    // The loadout's first slots hold the commander's mandatory spells (5) and passives (3)
+    private bool Mandatory(SkillInventory loadout, SkillSlot skillSlot, int count)
+    {
+        int index = System.Array.IndexOf(loadout.skillSlots, skillSlot);
+        return index >= 0 && index < count;
     }
 }

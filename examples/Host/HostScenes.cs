@@ -244,6 +244,7 @@ public static class HostScenes
         Set(mainMenu, "spellSelection", spellSelection);
         Set(mainMenu, "passiveLoadout", passiveLoadout);
         Set(mainMenu, "passiveSelection", passiveSelection);
+        Set(mainMenu, "difficultyDropdown", difficulty);
 
         Set(network, "connectedServer", connectedServer);
         Set(network, "ping", ping);

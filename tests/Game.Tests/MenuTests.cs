@@ -45,6 +45,9 @@ public class MenuTests
         Assert.Equal(new[] { "Sandstorm", "Quicksand", "-" }, SlotNames(Loadout + "SpellSelectionPanel"));
         Assert.Equal(new[] { "Fast Research", "Full Refund", "Quick Casting", "-" }, SlotNames(Loadout + "PassiveLoadoutPanel"));
         Assert.Equal(new[] { "Thrifty Research", "Bulk Recruiting", "Land Baron" }, SlotNames(Loadout + "PassiveSelectionPanel"));
+        // Opened again, the menu shows the difficulty in force
+        HostGame.LoadMainMenu();
+        Assert.Equal(2, HostGame.Find<Dropdown>(Main + "DifficultyDropdown").value);
 
         // Mode: the tutorial is single player with the tutorial on; quick start is multiplayer without it
         Assert.True(HostGame.Click(Main + "TutorialButton"));
@@ -61,21 +64,26 @@ public class MenuTests
         HostGame.LoadMainMenu();
         HostGame.Click(Main + "NatureButton");
 
-        // An optional spell into the empty sixth slot, then a swap of a selection passive with a loadout one
+        // An optional spell into the empty sixth slot, then a swap of a selection passive with the free loadout one
         Drag(Loadout + "SpellSelectionPanel/SpellSlot1", Loadout + "SpellLoadoutPanel/SpellSlot5");
         Drag(Loadout + "PassiveSelectionPanel/PassiveSlot0", Loadout + "PassiveLoadoutPanel/PassiveSlot3");
+        Drag(Loadout + "PassiveSelectionPanel/PassiveSlot1", Loadout + "PassiveLoadoutPanel/PassiveSlot3");
+        // A mandatory spell or passive stays: dragged out, or a pick dropped onto it, does nothing
+        Drag(Loadout + "SpellLoadoutPanel/SpellSlot0", Loadout + "SpellSelectionPanel/SpellSlot1");
+        Drag(Loadout + "PassiveLoadoutPanel/PassiveSlot2", Loadout + "PassiveSelectionPanel/PassiveSlot0");
+        Drag(Loadout + "SpellSelectionPanel/SpellSlot0", Loadout + "SpellLoadoutPanel/SpellSlot1");
         Drag(Loadout + "PassiveSelectionPanel/PassiveSlot1", Loadout + "PassiveLoadoutPanel/PassiveSlot0");
         // A spell dropped on a passive slot does nothing
         Drag(Loadout + "SpellSelectionPanel/SpellSlot0", Loadout + "PassiveLoadoutPanel/PassiveSlot1");
         Assert.Equal(new[] { "Tornado", "-", "-" }, SlotNames(Loadout + "SpellSelectionPanel"));
-        Assert.Equal(new[] { "-", "Bulk Recruiting", "Thrifty Research" }, SlotNames(Loadout + "PassiveSelectionPanel"));
+        Assert.Equal(new[] { "-", "Quick Casting", "Thrifty Research" }, SlotNames(Loadout + "PassiveSelectionPanel"));
 
         HostGame.Click(Main + "SinglePlayerButton");
         Until(() => HostGame.Player != null);
         Engine.Frame();
 
         Assert.Equal(new[] { "Claim Terrain", "Flourish", "Entangle", "Sprout", "Bloom", "Quicksand" }, SlotNames("/Canvas/SpellSelectionPanel"));
-        Assert.Equal(new[] { "Full Refund", "Land Baron", "Fast Research", "Quick Casting" }, SlotNames("/Canvas/PassivesPanel"));
+        Assert.Equal(new[] { "Bulk Recruiting", "Land Baron", "Fast Research", "Full Refund" }, SlotNames("/Canvas/PassivesPanel"));
         Assert.Empty(Engine.Errors);
     }
 

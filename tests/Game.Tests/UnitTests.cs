@@ -144,7 +144,7 @@ public class UnitTests
     }
 
     [Theory]
-    [InlineData(0, 2, 0, 10.0)]  // Nature without its unit-cost passive (Thrifty Research instead): half
+    [InlineData(0, -1, 0, 9.0)]  // Nature, its unit-cost passive mandatory: half of the reduced cost
     [InlineData(1, -1, 0, 20.0)] // Frost's full-refund passive: all of it
     [InlineData(0, 1, 3, 18.0)]  // Nature with full refund too: all of the reduced cost
     public void SellRefundFollowsTheRefundAndUnitCostPassives(int commander, int fromSelection, int toLoadout, double refund)
