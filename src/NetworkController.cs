@@ -21,6 +21,7 @@ public class NetworkController : MonoBehaviourPunCallbacks
     private float pingTime;
     private float time;
     private List<string> options;
+    private string region; // Chosen in ChangeServer, connected to once disconnected
 
     public NetworkController()
     {
@@ -149,46 +150,56 @@ public class NetworkController : MonoBehaviourPunCallbacks
         switch (serverDropdown.value)
         {
             case 0:
-                PhotonNetwork.ConnectToRegion("us");
+                region = "us";
                 break;
             case 1:
-                PhotonNetwork.ConnectToRegion("usw");
+                region = "usw";
                 break;
             case 2:
-                PhotonNetwork.ConnectToRegion("asia");
+                region = "asia";
                 break;
             case 3:
-                PhotonNetwork.ConnectToRegion("au");
+                region = "au";
                 break;
             case 4:
-                PhotonNetwork.ConnectToRegion("cae");
+                region = "cae";
                 break;
             case 5:
-                PhotonNetwork.ConnectToRegion("eu");
+                region = "eu";
                 break;
             case 6:
-                PhotonNetwork.ConnectToRegion("in");
+                region = "in";
                 break;
             case 7:
-                PhotonNetwork.ConnectToRegion("jp");
+                region = "jp";
                 break;
             case 8:
-                PhotonNetwork.ConnectToRegion("ru");
+                region = "ru";
                 break;
             case 9:
-                PhotonNetwork.ConnectToRegion("rue");
+                region = "rue";
                 break;
             case 10:
-                PhotonNetwork.ConnectToRegion("za");
+                region = "za";
                 break;
             case 11:
-                PhotonNetwork.ConnectToRegion("sa");
+                region = "sa";
                 break;
             case 12:
-                PhotonNetwork.ConnectToRegion("kr");
+                region = "kr";
                 break;
             default:
                 break;
+        }
+    }
+
+    // Photon only connects once fully disconnected
+    public override void OnDisconnected(DisconnectCause cause)
+    {
+        if (region != null)
+        {
+            PhotonNetwork.ConnectToRegion(region);
+            region = null;
         }
     }
 }

@@ -14,6 +14,7 @@ public class QuickStartLobbyController : MonoBehaviourPunCallbacks
     [SerializeField] private GameObject serverButton;
 
     private bool keepSearching;
+    private bool singlePlayerDisconnect;
     private Hashtable expectedCustomRoomProperties = new Hashtable();
 
     private int roomSize;
@@ -85,6 +86,7 @@ public class QuickStartLobbyController : MonoBehaviourPunCallbacks
         }
         else
         {
+            singlePlayerDisconnect = true;
             PhotonNetwork.Disconnect(); // Disconnect before sinfle player game starts
         }
     }
@@ -92,7 +94,7 @@ public class QuickStartLobbyController : MonoBehaviourPunCallbacks
     // Called when disconnected
     public override void OnDisconnected(DisconnectCause cause)
     {
-        if (cause.Equals(DisconnectCause.DisconnectByClientLogic))
+        if (cause.Equals(DisconnectCause.DisconnectByClientLogic) && singlePlayerDisconnect)
         {
             PhotonNetwork.OfflineMode = true;// Set offline mode as we have just disconnected on our own accord
             CreateRoom();

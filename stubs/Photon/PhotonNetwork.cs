@@ -108,17 +108,9 @@ namespace Photon.Pun
                 OfflineMode = false;
                 Debug.LogWarning("Connecting disabled the offline mode. No longer offline.");
             }
-            if (state == State.Disconnecting)
-            {
-                // A new connection started before the old one finished disconnecting replaces it: the old
-                // connection's callbacks (OnLeftRoom/OnDisconnected) are dropped.
-                NewSession();
-                LeftRoomCleanup();
-                state = State.Disconnected;
-                cloudRegion = null;
-            }
             if (state != State.Disconnected)
             {
+                // As PUN: refused until fully disconnected (while disconnecting too)
                 Debug.LogWarning("Connect failed: can only connect while disconnected. State: " + state);
                 return false;
             }

@@ -159,10 +159,12 @@ public class MenuTests
         servers.value = 5;
         Assert.True(HostGame.Click(Multi + "ServerButton"));
         Assert.Equal("Disconnected.", connected.text);
-        Engine.Frame();
+        Until(() => connected.text != "Disconnected.");  // connects once disconnected
         Assert.Equal("Connected to: Europe. ", connected.text);
         Assert.Equal("eu", PhotonNetwork.CloudRegion);
         Assert.False(PhotonNetwork.OfflineMode);
+        Assert.False(PhotonNetwork.InRoom);  // no single-player room for that disconnect
+        Assert.NotNull(GameObject.Find(Multi + "QuickStartButton"));
         HostGame.Play(2f);
         Assert.Equal(PhotonNetwork.GetPing() + "ms", ping.text);
         Assert.True(PhotonNetwork.GetPing() > 100);
