@@ -147,6 +147,9 @@ public class PhotonPlayerManager : MonoBehaviour
 
     private long maxGameTurnLength = 25;
 
+    // No shorter than a single player's turn
+    private long minGameTurnLength = 8;
+
     // The key is the turn. The value is 1 for slower or -1 for faster.
     private Dictionary<long, int> gameTurnLag = new Dictionary<long, int>();
 
@@ -391,7 +394,10 @@ public class PhotonPlayerManager : MonoBehaviour
                 }
                 else if (gameTurnLag[gameTurn] == -1)
                 {
-                    gameTurnLength -= 1;
+                    if (gameTurnLength > minGameTurnLength)
+                    {
+                        gameTurnLength -= 1;
+                    }
                 }
             }
         }

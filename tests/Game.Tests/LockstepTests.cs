@@ -286,6 +286,12 @@ public class LockstepTests
         Assert.Equal(25, player.gameTurnLength);
         Play(player, 26 * 4, 0, -1);
         Assert.InRange(player.gameTurnLength, 21, 24);
+        // and no shorter than a single player's 8 steps: the turns go on
+        Play(player, 26 * 30, 0, -1);
+        Assert.Equal(8, player.gameTurnLength);
+        long turn = player.gameTurn;
+        Play(player, 9 * 3, 0, -1);
+        Assert.Equal(turn + 3, player.gameTurn);
         Assert.Empty(Engine.Errors);
     }
     [Fact]
