@@ -2135,9 +2135,18 @@ public class UnitManager : MonoBehaviour
         combatState = Enums.CombatState.Marching;
         attackDamageVs = 0;
         outGoingAttack = false;
+        specialAttack = false;
+        chargeTimer = FInt._0;
         actionTimer = FInt._0;
         stunTimer = FInt._0;
         sparkTimer = FInt._0;
+        leafTimer = FInt._0;
+        thornsTimer = FInt._0;
+        poisonTimer = FInt._0;
+        shatterTimer = FInt._0;
+        smolderBuffTimer = FInt._0;
+        smolderCheatdeathTimer = FInt._0;
+        goingToDieTimer = FInt._0;
         hotDotTimer = FInt._0;
         terrainBuffCheck = Enums.Tag.Yellow;
 

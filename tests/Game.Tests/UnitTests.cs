@@ -172,6 +172,8 @@ public class UnitTests
         Engine.RunSeconds(1);
         Assert.Same(Stats(red), green.targetUnitStats);
         Assert.Same(Stats(green), red.targetUnitStats);
+        green.specialAttack = true;  // what it carries when it dies: a charged special attack, effect timers
+        green.poisonTimer = green.leafTimer = FInt._10;
         Engine.RunSeconds(9);  // Fire beats Nature: 13 a blow against 10
         Assert.True(Stats(green).isDead);
         Assert.False(green.transform.parent.gameObject.activeSelf);
@@ -183,6 +185,9 @@ public class UnitTests
 
         Assert.Same(green, Spawn(0, 1, 40, false));  // the dead one comes back from the pool, whole
         Assert.Equal(100, Stats(green).currentHealth);
+        Assert.False(green.specialAttack);
+        Assert.Equal(FInt._0, green.poisonTimer);
+        Assert.Equal(FInt._0, green.leafTimer);
         Assert.False(green.transform.Find("HealthBar").gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
