@@ -127,6 +127,7 @@ public class CameraController : MonoBehaviour {
 
             angle = Vector2.SignedAngle(distB, distA);
             z += Time.deltaTime * angle * rotateSpeed;
+            z = Mathf.Repeat(z, 360);
             transform.parent.localRotation = Quaternion.Euler(0, 0, z);
         }
         if (Input.GetMouseButtonUp(0)) {
@@ -139,6 +140,7 @@ public class CameraController : MonoBehaviour {
             smoothDamp = Mathf.SmoothDamp(tempAngle, 0, ref tempAngle, 1, 20);
 
             z += Time.deltaTime * smoothDamp * rotateSpeed;
+            z = Mathf.Repeat(z, 360);
             transform.parent.localRotation = Quaternion.Euler(0, 0, z);
         }
     }

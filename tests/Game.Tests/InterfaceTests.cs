@@ -128,6 +128,11 @@ public class InterfaceTests
         Engine.RunFrames(20);
         Assert.Equal(dragged, Angle(Pivot), 3);
         Assert.Equal(dragged, AudioCentre(), 1);
+        // Dragged left past 0, the audio area's centre goes round with the planet
+        Key(HostGame.Manager.keys["Top"]);
+        DragMouse(-100);
+        Assert.InRange(Angle(Pivot), 350f, 359f);
+        Assert.Equal(Angle(Pivot), AudioCentre(), 1);
 
         // The scroll wheel zooms out one level and back in; the audio area widens and narrows with it
         Assert.Equal(10f, camera.orthographicSize);
