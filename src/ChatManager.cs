@@ -119,15 +119,12 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
     public void OnGetMessages(string channelName, string[] senders, object[] messages)
     {
-        string msg = "";
-
         for (int i = 0; i < senders.Length; i++)
         {
-            msg = string.Format("{0}{1} : {2}", msg, senders[i], messages[i]);
+            messageList.Add(string.Format("{0} : {1}", senders[i], messages[i]));
         }
 
-        messageList.Add(msg);
-        if (messageList.Count > maxMessages)
+        while (messageList.Count > maxMessages)
         {
             messageList.Remove(messageList[0]);
         }

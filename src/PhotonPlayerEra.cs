@@ -88,6 +88,11 @@ public class PhotonPlayerEra : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        button.onClick.RemoveListener(Click);
+    }
+
     public void GameUpdate()
     {
         if (researching)
@@ -143,7 +148,7 @@ public class PhotonPlayerEra : MonoBehaviour
                 upgradeCost = FInt.Create((double)upgrade.upgradeCost);
             }
 
-            if (resourceTracker.GetResourceAmount(CrossSceneStaticInfo.CommanderSelection) > upgradeCost)
+            if (resourceTracker.GetResourceAmount(CrossSceneStaticInfo.CommanderSelection) >= upgradeCost)
             {
                 resourceTracker.RemoveResourceAmount(CrossSceneStaticInfo.CommanderSelection, upgradeCost);
                 button.interactable = false;

@@ -170,6 +170,7 @@ public class PhotonPlayerSpells : MonoBehaviour
                     mouseOverObject = y.gameObject;
                     MouseEnter(mouseOverObject.GetComponent<TerrainSection>());
                     terrainMouseOver = true;
+                    break;
                 }
             }
         }

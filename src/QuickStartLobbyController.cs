@@ -168,10 +168,9 @@ public class QuickStartLobbyController : MonoBehaviourPunCallbacks
     // Called to cancel the matchmaking process
     public void QuickCancel()
     {
-        quickCancelButton.SetActive(false);
-
         if (PhotonNetwork.InRoom)
         {
+            quickCancelButton.SetActive(false);
             PhotonNetwork.LeaveRoom(); // Leave a created room
         }
     }

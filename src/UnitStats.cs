@@ -384,7 +384,7 @@ public class UnitStats : MonoBehaviour
     {
         if (incomingDmg > 0)
         {
-            incomingDmg -= amount;
+            incomingDmg = Mathf.Max(incomingDmg - amount, 0);
             if (incomingDmg >= currentHealth || smolderCheatdeath)
             {
                 SetGoingToDie(true);

@@ -182,6 +182,7 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Log10(float f) => (float)Math.Log10(f);
+        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)

@@ -209,16 +209,17 @@ public class PlanetTests
     }
 
     [Fact]
-    public void AdvanceEra_PaysOnlyAboveCost_Researches_RaisesEraTwoTurnsAfterSent_UnlocksAndOffersNext()
+    public void AdvanceEra_PaysItsCost_Researches_RaisesEraTwoTurnsAfterSent_UnlocksAndOffersNext()
     {
         StartGame(2, 1); // Fire: 400 resources, the upgrade-speed passive (x0.2)
         ResourceTracker resources = HostGame.Resources;
         PhotonPlayerEra era = HostGame.Player.GetComponent<PhotonPlayerEra>();
         for (int i = 0; i < 10; i++) Assert.True(HostGame.BuyUnit(2, true)); // 10 x 25
-        Assert.Equal(150, resources.GetResourceAmount(2).ToInt());
+        resources.RemoveResourceAmount(2, FInt._1);
+        Assert.Equal(149, resources.GetResourceAmount(2).ToInt());
 
-        HostGame.ClickEra(); // costs 150: not more than 150
-        Assert.Equal(150, resources.GetResourceAmount(2).ToInt());
+        HostGame.ClickEra(); // costs 150: not with 149
+        Assert.Equal(149, resources.GetResourceAmount(2).ToInt());
         Assert.True(era.button.interactable);
 
         HostGame.Play(1.1f); // +7 income
