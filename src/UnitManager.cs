@@ -139,6 +139,10 @@ public class UnitManager : MonoBehaviour
 
         unitSecLoc = terrainManager.CheckSection(z);
         Buffs();
+        if (thisUnitStats.isDead)
+        {
+            return;
+        }
         RenderOrder();
 
         switch (combatState)
@@ -2125,7 +2129,7 @@ public class UnitManager : MonoBehaviour
         previousZ = FInt.Create(pmInitialRot);
         rotationSpeedOriginal = FInt._4;
         rotationSpeed = FInt._4;
-        rotationSpeedMod = FInt._4 * FInt.Create(sObj.rotationChargeSpeed);
+        rotationSpeedMod = FInt._4 * thisUnitStats.rotationChargeSpeed;
         target = null;
         targetUnitStats = null;
         radarRange = FInt.Create(sObj.radarRange);
@@ -2135,7 +2139,6 @@ public class UnitManager : MonoBehaviour
         combatState = Enums.CombatState.Marching;
         attackDamageVs = 0;
         outGoingAttack = false;
-        specialAttack = false;
         chargeTimer = FInt._0;
         actionTimer = FInt._0;
         stunTimer = FInt._0;
@@ -2151,7 +2154,7 @@ public class UnitManager : MonoBehaviour
         terrainBuffCheck = Enums.Tag.Yellow;
 
         //Stats
-        lateralChargeSpeed = FInt.Create(sObj.lateralChargeSpeed);    //How fast a unit will transition to the Y of their target in charging state 
+        lateralChargeSpeed = thisUnitStats.lateralChargeSpeed;    //How fast a unit will transition to the Y of their target in charging state 
         rotationChargeSpeed = FInt.Create(sObj.rotationChargeSpeed);   //Multiplier of Rotation Speed, how fast a unit will transition to the
         lateralMarchingSpeed = thisUnitStats.lateralMarchingSpeed;
         timeBetweenAttacks = thisUnitStats.timeBetweenAttacks;

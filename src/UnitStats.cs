@@ -314,10 +314,23 @@ public class UnitStats : MonoBehaviour
 
         if (unitManager.combatState.Equals(Enums.CombatState.Casting))
         {
-            unitManager.targetUnitStats.incomingSupportBuff -= 1;
-            unitManager.targetUnitStats.incomingPoison -= 1;
-            unitManager.targetUnitStats.incomingShatter -= 1;
-            unitManager.targetUnitStats.incomingStun -= 1;
+            switch (unitId)
+            {
+                case 4:
+                case 104:
+                case 204:
+                    unitManager.targetUnitStats.incomingSupportBuff -= 1;
+                    break;
+                case 5:
+                    unitManager.targetUnitStats.incomingPoison -= 1;
+                    break;
+                case 105:
+                    unitManager.targetUnitStats.incomingShatter -= 1;
+                    break;
+                case 205:
+                    unitManager.targetUnitStats.incomingStun -= 1;
+                    break;
+            }
         }
 
         if (unitManager.combatState.Equals(Enums.CombatState.Attacking))
@@ -649,6 +662,7 @@ public class UnitStats : MonoBehaviour
         RemoveShatter();
 
         buffDisplay.ResetBuffs();
+        unitManager.specialAttack = false;
 
         switch (unitId)
         {

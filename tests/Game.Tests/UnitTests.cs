@@ -172,8 +172,7 @@ public class UnitTests
         Engine.RunSeconds(1);
         Assert.Same(Stats(red), green.targetUnitStats);
         Assert.Same(Stats(green), red.targetUnitStats);
-        green.specialAttack = true;  // what it carries when it dies: a charged special attack, effect timers
-        green.poisonTimer = green.leafTimer = FInt._10;
+        green.poisonTimer = green.leafTimer = FInt._10;  // effect timers that it carries when it dies
         Engine.RunSeconds(9);  // Fire beats Nature: 13 a blow against 10
         Assert.True(Stats(green).isDead);
         Assert.False(green.transform.parent.gameObject.activeSelf);
@@ -185,10 +184,46 @@ public class UnitTests
 
         Assert.Same(green, Spawn(0, 1, 40, false));  // the dead one comes back from the pool, whole
         Assert.Equal(100, Stats(green).currentHealth);
-        Assert.False(green.specialAttack);
+        Assert.True(green.specialAttack);  // the Leaf Knight's leafing blow, each life
         Assert.Equal(FInt._0, green.poisonTimer);
         Assert.Equal(FInt._0, green.leafTimer);
+        // An assassin's charged special attack does not outlive it
+        UnitManager assassin = Spawn(0, 6, 100, false);
+        assassin.specialAttack = true;
+        Stats(assassin).TakeDamage(1000, Enums.Tag.Red);
+        Engine.Frame();
+        Assert.Same(assassin, Spawn(0, 6, 100, false));
+        Assert.False(assassin.specialAttack);
         Assert.False(green.transform.Find("HealthBar").gameObject.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AUnitThatItsOwnEffectsKillStrikesNoMore()
+    {
+        HostGame.StartSinglePlayer(0);
+        UnitManager green = Spawn(0, 1, 40, false);
+        UnitManager red = Spawn(2, 1, 52, true);
+        for (int i = 0; i < 500 && green.combatState != Enums.CombatState.Attacking; i++) Engine.Frame();
+        green.actionTimer = green.timeBetweenAttacks;  // its blow is due in this step
+        Stats(green).SetGoingToDie(true);
+        green.goingToDieTimer = FInt._0;               // and so is its death
+        int health = Stats(red).currentHealth;
+        Engine.Frame();
+        Assert.True(Stats(green).isDead);
+        Assert.Equal(health, Stats(red).currentHealth);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheIceChargersUpgradeSpeedsUpItsCharge()
+    {
+        HostGame.StartSinglePlayer(1);
+        UnitManager plain = Spawn(1, 1, 200, false);
+        HostGame.Find<UpgradeTracker>("/Upgrades").blueUnit1Up = 2;
+        UnitManager upgraded = Spawn(1, 1, 200, false);
+        Assert.Equal((plain.lateralChargeSpeed + FInt._0p1).ToDouble(), upgraded.lateralChargeSpeed.ToDouble(), 3);
+        Assert.Equal((plain.rotationSpeedMod + FInt._4 * FInt.Create(0.4)).ToDouble(), upgraded.rotationSpeedMod.ToDouble(), 3);
         Assert.Empty(Engine.Errors);
     }
 
@@ -229,6 +264,10 @@ public class UnitTests
         Assert.Equal(160 - 50 + 20, shield.currentHealth);
         Assert.Equal(1, ninja.shatterLevel);
         Assert.Equal(Enums.CombatState.Casting, wizard.combatState);
+
+        // A caster killed while casting takes back only the effect that it had on its way
+        Stats(wizard).TakeDamage(1000, Enums.Tag.Red);
+        Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { ninja.incomingSupportBuff, ninja.incomingPoison, ninja.incomingShatter, ninja.incomingStun });
         Assert.Empty(Engine.Errors);
     }
 
