@@ -119,6 +119,12 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
     public void OnGetMessages(string channelName, string[] senders, object[] messages)
     {
+        // Every client of the same user id (commander) shares its channels: show this room's only
+        if (channelName != PhotonNetwork.CurrentRoom.Name)
+        {
+            return;
+        }
+
         for (int i = 0; i < senders.Length; i++)
         {
             messageList.Add(string.Format("{0} : {1}", senders[i], messages[i]));

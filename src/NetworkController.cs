@@ -191,6 +191,13 @@ public class NetworkController : MonoBehaviourPunCallbacks
             default:
                 break;
         }
+
+        // Already disconnected: no OnDisconnected to wait for
+        if (!PhotonNetwork.IsConnected)
+        {
+            PhotonNetwork.ConnectToRegion(region);
+            region = null;
+        }
     }
 
     // Photon only connects once fully disconnected

@@ -80,8 +80,9 @@ public class QuickStartLobbyController : MonoBehaviourPunCallbacks
     {
         Debug.Log("Single Player start");
 
-        if(PhotonNetwork.OfflineMode)
+        if(PhotonNetwork.OfflineMode || !PhotonNetwork.IsConnected)
         {
+            PhotonNetwork.OfflineMode = true; // Not connected (no Photon): no disconnect to wait for
             CreateRoom();
         }
         else

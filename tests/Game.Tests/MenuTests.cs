@@ -318,5 +318,15 @@ public class MenuTests
             GameObject.Find("/CameraPivot").transform.rotation.eulerAngles.z, 2);
         Assert.True(HostGame.Player.gameTurn > 0);
         Assert.Empty(Engine.Errors);
+
+        // With no connection to Photon, it starts all the same
+        HostGame.Setup();
+        PhotonNetwork.PhotonServerSettings.AppSettings.FixedRegion = "none";
+        HostGame.LoadMainMenu();
+        Until(() => !PhotonNetwork.IsConnected);
+        Assert.True(HostGame.Click(Main + "SinglePlayerButton"));
+        Until(() => HostGame.Player != null);
+        Assert.True(PhotonNetwork.OfflineMode);
+        Assert.Empty(Engine.Errors);
     }
 }
