@@ -5,4 +5,6 @@ public class GameTurnSpell
     public string spellPrefabName;
 
     public int secNum;
+
+    public int commander;
 }

@@ -915,7 +915,9 @@ public class PhotonPlayerManager : MonoBehaviour
                         break;
                 }
 
-                photonPlayerSpells.pendingTerrain.Add(new System.Tuple<long, GameTurnTerrain>(turnSpawn, gameTurnTerrain));
+                // Same order on every client, however the events arrived: a turn's claims by commander
+                int at = photonPlayerSpells.pendingTerrain.FindIndex(p => p.Item1 == turnSpawn && p.Item2.check > gameTurnTerrain.check);
+                photonPlayerSpells.pendingTerrain.Insert(at < 0 ? photonPlayerSpells.pendingTerrain.Count : at, new System.Tuple<long, GameTurnTerrain>(turnSpawn, gameTurnTerrain));
             }
         }
         #endregion
@@ -931,8 +933,11 @@ public class PhotonPlayerManager : MonoBehaviour
 
                     gameTurnSpell.spellPrefabName = eventSpellName[i];
                     gameTurnSpell.secNum = eventSpellSection[i];
+                    gameTurnSpell.commander = eventCommander;
 
-                    photonPlayerSpells.pendingSpells.Add(new System.Tuple<long, GameTurnSpell>(turnSpawn, gameTurnSpell));
+                    // Same order on every client, however the events arrived: a turn's spells by commander
+                    int at = photonPlayerSpells.pendingSpells.FindIndex(p => p.Item1 == turnSpawn && p.Item2.commander > eventCommander);
+                    photonPlayerSpells.pendingSpells.Insert(at < 0 ? photonPlayerSpells.pendingSpells.Count : at, new System.Tuple<long, GameTurnSpell>(turnSpawn, gameTurnSpell));
                 }
             }
         }

@@ -188,15 +188,16 @@ public class LockstepTests
         long turn = player.gameTurn;
         int[] units = new int[15];
         units[0] = 2;
+        // Red's claim of the same section comes first: claims go in commander order on every client, so Red's is last
+        TurnEvent(red, 2, turn, terrain: new[] { 10 });
         TurnEvent(blue, 1, turn, units, new[] { 10 }, 1);
-        TurnEvent(red, 2, turn);
         Confirm(blue, 1, 0, turn); Confirm(blue, 1, 2, turn); Confirm(red, 2, 0, turn); Confirm(red, 2, 1, turn);
         answered = turn;
         while (player.gameTurn < turn + 1) Play(player, 1);
         Assert.Equal(Enums.Tag.Yellow, HostGame.Terrain.terrainSections[10].tagCheck);
         Assert.Equal(11, player.gameTurnLength);
         while (player.gameTurn < turn + 2) Play(player, 1);
-        Assert.Equal(Enums.Tag.Blue, HostGame.Terrain.terrainSections[10].tagCheck);
+        Assert.Equal(Enums.Tag.Red, HostGame.Terrain.terrainSections[10].tagCheck);
         Assert.Same(HostGame.Commanders[1].commanderUnits[1], player.BlueRight[0]);
         Assert.Equal(12, player.gameTurnLength);
         Assert.Empty(Engine.Errors);
