@@ -65,7 +65,7 @@ public class PassivesManager : MonoBehaviour
     {
         object[] content = { passive.code, CrossSceneStaticInfo.CommanderSelection };
         RaiseEventOptions raiseEventOptions = new RaiseEventOptions() { Receivers = ReceiverGroup.All };
-        PhotonNetwork.RaiseEvent(3, content, raiseEventOptions, ExitGames.Client.Photon.SendOptions.SendReliable);
+        PhotonNetwork.RaiseEvent(CrossSceneStaticInfo.UPGRADE_PASSIVE, content, raiseEventOptions, ExitGames.Client.Photon.SendOptions.SendReliable);
     }
 
     public void Enter(SkillSlot skillSlot)

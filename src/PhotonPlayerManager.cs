@@ -1074,7 +1074,7 @@ public class PhotonPlayerManager : MonoBehaviour
 
             //Sends this player's turn info to the other players.
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
-            PhotonNetwork.RaiseEvent((byte)1, data, raiseEventOptions, SendOptions.SendReliable);
+            PhotonNetwork.RaiseEvent(CrossSceneStaticInfo.LOCKSTEPTURN, data, raiseEventOptions, SendOptions.SendReliable);
         }
     }
 
@@ -1083,7 +1083,7 @@ public class PhotonPlayerManager : MonoBehaviour
     {
         if (photonView.IsMine)
         {
-            if (obj.Code == 1) //This is the pending actions event. turnspawn is always gamemanager.turn + 2;
+            if (obj.Code == CrossSceneStaticInfo.LOCKSTEPTURN) //This is the pending actions event. turnspawn is always gamemanager.turn + 2;
             {
                 //Put these options into slots
                 object[] data = (object[])obj.CustomData;
@@ -1123,7 +1123,7 @@ public class PhotonPlayerManager : MonoBehaviour
 
 
             }
-            else if (obj.Code == 2) //This is the confirmation event. 
+            else if (obj.Code == CrossSceneStaticInfo.EVENT_CONFIRM) //This is the confirmation event. 
             {
                 object[] data = (object[])obj.CustomData;
 
@@ -1135,7 +1135,7 @@ public class PhotonPlayerManager : MonoBehaviour
 
                 ConfirmPlayers(localCommander, EvenCommander, eventGameTurn);
             }
-            else if (obj.Code == 3) //Share Passive Information For Display
+            else if (obj.Code == CrossSceneStaticInfo.UPGRADE_PASSIVE) //Share Passive Information For Display
             {
                 object[] data = (object[])obj.CustomData;
 
@@ -1155,7 +1155,7 @@ public class PhotonPlayerManager : MonoBehaviour
         //Sends the confirmation to the other players.
         object[] data = new object[] { eventCommander, eventGameTurn, commander };
         RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
-        PhotonNetwork.RaiseEvent((byte)2, data, raiseEventOptions, SendOptions.SendReliable);
+        PhotonNetwork.RaiseEvent(CrossSceneStaticInfo.EVENT_CONFIRM, data, raiseEventOptions, SendOptions.SendReliable);
     }
 
     private void ConfirmPlayers(int confirmCommander, int eventCommander, long eventGameTurn)
