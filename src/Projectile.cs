@@ -6,13 +6,13 @@ public class Projectile : MonoBehaviour
 
     FInt projectileSpeedYslow = FInt.Create(3);
 
-    FInt projectileSpeedYfast = FInt.Create(10);
+    FInt projectileSpeedYfast = FInt._10;
 
-    FInt targetAngleZVariance = FInt.Create(0.1);
+    FInt targetAngleZVariance = FInt._0p1;
 
     FInt targetYVariance = FInt.Create(0.02);
 
-    FInt collisionCheck = FInt.Create(0.2);
+    FInt collisionCheck = FInt._0p2;
 
     Transform target;
 

@@ -21,8 +21,8 @@ public class ResourceTracker : MonoBehaviour
     public FInt blueResourceAmount;
     public FInt redResourceAmount;
 
-    private FInt resourceTimer = FInt.Create(0);
-    private FInt resourceTimerTick = FInt.Create(1);
+    private FInt resourceTimer = FInt._0;
+    private FInt resourceTimerTick = FInt._1;
 
     public int greenIncomeUp;
     public int blueIncomeUp;
@@ -32,7 +32,7 @@ public class ResourceTracker : MonoBehaviour
     private CapturePointOwner capPoint12 = CapturePointOwner.Noone;
     private CapturePointOwner capPoint20 = CapturePointOwner.Noone;
 
-    private FInt capturePointValue = FInt.Create(1);
+    private FInt capturePointValue = FInt._1;
 
     public bool greenCapturePointBoost;
     public bool blueCapturePointBoost;

@@ -24,7 +24,7 @@ public class SellUnit : MonoBehaviour
     {
         alpha = FInt._0;
 
-        imageHolder.color = new Color(1, 1, 1, 0);
+        imageHolder.color = invis;
         amount.text = "Sell Unit";
     }
 
@@ -53,7 +53,7 @@ public class SellUnit : MonoBehaviour
 
     public void DisplayUpdate()
     {
-        if (alpha > FInt.Create(0))
+        if (alpha > FInt._0)
         {
             imageHolder.color = new Color(1, 1, 1, (float)alpha.ToDouble());
         }
@@ -62,7 +62,7 @@ public class SellUnit : MonoBehaviour
     public void Refund(UnitSlot unitSlot)
     {
         selling = true;
-        alpha = FInt.Create(1);
+        alpha = FInt._1;
         sellSlot = unitSlot;
         sellSlot.GetComponent<Image>().color = invis;
         imageHolder.sprite = sellSlot.GetComponent<Image>().sprite;

@@ -5,8 +5,8 @@ public class SkyRotation : MonoBehaviour {
     FInt speed;
     // Start is called before the first frame update
     void Start() {
-        z = FInt.Create(0d);
-        speed = FInt.Create(1d);
+        z = FInt._0;
+        speed = FInt._1;
     }
 
     public void GameUpdate() {

@@ -23,7 +23,7 @@ public class UnitManager : MonoBehaviour
     public FInt radarRange, radarRangeCheck;
     //Math 
     private FInt targetAngleZ, distanceAngleZ, distanceCheckZ, distanceRadY, distanceCheckY;
-    private FInt targetAngleZVariance = FInt.Create(0.1);
+    private FInt targetAngleZVariance = FInt._0p1;
     private FInt UNIT_MOVE_SPEED = FInt.TIME_STEP, UNIT_ACTION_SPEED = FInt.TIME_STEP;
     //Combat States and References
     public Enums.CombatState combatState;                                   //Determines actions
@@ -1264,7 +1264,7 @@ public class UnitManager : MonoBehaviour
             distanceCheckZ = (distanceAngleZ) * (distanceAngleZ);
 
             distanceRadY = (y - target.GetComponent<UnitManager>().previousY);
-            distanceCheckY = distanceRadY * distanceRadY * FInt.Create(10.00);
+            distanceCheckY = distanceRadY * distanceRadY * FInt._10;
             if (shootsProjectile)
             {
                 attackRangeCheck = thisUnitStats.attackRange * thisUnitStats.attackRange;
@@ -1313,7 +1313,7 @@ public class UnitManager : MonoBehaviour
         distanceAngleZ = z - targetAngleZ;
         distanceCheckZ = (distanceAngleZ) * (distanceAngleZ);
         distanceRadY = y - target.GetComponent<UnitManager>().previousY;
-        distanceCheckY = distanceRadY * distanceRadY * FInt.Create(10.00);
+        distanceCheckY = distanceRadY * distanceRadY * FInt._10;
         if (shootsProjectile)
         {
             attackRangeCheck = thisUnitStats.attackRange * thisUnitStats.attackRange;

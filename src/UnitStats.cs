@@ -634,7 +634,7 @@ public class UnitStats : MonoBehaviour
         attackUpgradeAmount = sObj.attackUpgradeAmount;
         healthUpgradeAmount = sObj.healthUpgradeAmount;
 
-        lateralMarchingSpeed = FInt.Create(2);
+        lateralMarchingSpeed = FInt._2;
 
         //NOTE: reset anims
         SetAnimationDefaults();
