@@ -141,11 +141,11 @@ public class PhotonPlayerEra : MonoBehaviour
 
             if(upgradeTracker.GetUpgradeCostPassive(CrossSceneStaticInfo.CommanderSelection))
             {
-                upgradeCost = FInt.Create((double)upgrade.upgradeCost) * CrossSceneStaticInfo.upgradeCostPassive;
+                upgradeCost = FInt.Create(upgrade.upgradeCost) * CrossSceneStaticInfo.upgradeCostPassive;
             }
             else
             {
-                upgradeCost = FInt.Create((double)upgrade.upgradeCost);
+                upgradeCost = FInt.Create(upgrade.upgradeCost);
             }
 
             if (resourceTracker.GetResourceAmount(CrossSceneStaticInfo.CommanderSelection) >= upgradeCost)
@@ -155,11 +155,11 @@ public class PhotonPlayerEra : MonoBehaviour
 
                 if (upgradeTracker.GetUpgradeSpeedPassive(CrossSceneStaticInfo.CommanderSelection))
                 {
-                    researchTime = FInt.Create((double)upgrade.upgradeTime) * CrossSceneStaticInfo.upgradeSpeedPassive;
+                    researchTime = FInt.Create(upgrade.upgradeTime) * CrossSceneStaticInfo.upgradeSpeedPassive;
                 }
                 else
                 {
-                    researchTime = FInt.Create((double)upgrade.upgradeTime);
+                    researchTime = FInt.Create(upgrade.upgradeTime);
                 }
 
                 time = researchTime;

@@ -293,7 +293,7 @@ public class SinglePlayerAi : MonoBehaviour
 
     private void StartResearch(int c, Upgrade upgrade)
     {
-        FInt upgradeCost = FInt.Create((double)upgrade.upgradeCost);
+        FInt upgradeCost = FInt.Create(upgrade.upgradeCost);
 
         if (upgradeTracker.GetUpgradeCostPassive(c))
         {
@@ -307,7 +307,7 @@ public class SinglePlayerAi : MonoBehaviour
 
         resourceTracker.RemoveResourceAmount(c, upgradeCost);
 
-        researchTime[c] = FInt.Create((double)upgrade.upgradeTime);
+        researchTime[c] = FInt.Create(upgrade.upgradeTime);
 
         if (upgradeTracker.GetUpgradeSpeedPassive(c))
         {
@@ -400,7 +400,7 @@ public class SinglePlayerAi : MonoBehaviour
         gameTurnTerrain.num = section;
         photonPlayerSpells.pendingTerrain.Add(new System.Tuple<long, GameTurnTerrain>(photonPlayerManager.gameTurn + 2, gameTurnTerrain));
 
-        claimTime[c] = FInt.Create((double)spell.spellCooldown);
+        claimTime[c] = FInt.Create(spell.spellCooldown);
 
         if (upgradeTracker.GetSpellCooldownPassive(c))
         {

@@ -2108,12 +2108,12 @@ public class UnitManager : MonoBehaviour
 
         if (thisUnitStats.sparkedLevel > 0)
         {
-            thisUnitStats.TakeDamage((int)(thisUnitStats.sparkedLevel * 3), Enums.Tag.Red);
+            thisUnitStats.TakeDamage(thisUnitStats.sparkedLevel * 3, Enums.Tag.Red);
         }
 
         if (thisUnitStats.poisonLevel > 0)
         {
-            thisUnitStats.TakeDamage((int)(thisUnitStats.poisonLevel * 5), Enums.Tag.Green);
+            thisUnitStats.TakeDamage(thisUnitStats.poisonLevel * 5, Enums.Tag.Green);
         }
     }
 

@@ -121,7 +121,7 @@ public class UpgradeManager : MonoBehaviour
         }
 
         int commander = CrossSceneStaticInfo.CommanderSelection;
-        FInt upgradeCost = FInt.Create((double)upgrade.upgradeCost);
+        FInt upgradeCost = FInt.Create(upgrade.upgradeCost);
 
         if (upgradeTracker.GetUpgradeCostPassive(commander))
         {
@@ -135,7 +135,7 @@ public class UpgradeManager : MonoBehaviour
 
         resourceTracker.RemoveResourceAmount(commander, upgradeCost);
 
-        researchTime[slot] = FInt.Create((double)upgrade.upgradeTime);
+        researchTime[slot] = FInt.Create(upgrade.upgradeTime);
 
         if (upgradeTracker.GetUpgradeSpeedPassive(commander))
         {
