@@ -613,9 +613,7 @@ public class PhotonPlayerManager : MonoBehaviour
             rotationTemp = selectedCommanderUnit.commanderRotation - sentryRotation;
         }
 
-        Quaternion rotationTemp2 = Quaternion.Euler(0, 0, rotationTemp);
-
-        var sentryUnitRight = Instantiate(commanderSentry, Vector3.zero, rotationTemp2);
+        var sentryUnitRight = Instantiate(commanderSentry, Vector3.zero, Quaternion.Euler(0, 0, rotationTemp));
 
         sentryUnitRight.transform.GetChild(0).localPosition = new Vector2(0, commanderPosTemp - sentryOffset);
         ApplySentryStats(sentryUnitRight, selectedCommander, commanderPosTemp, rotationTemp);
@@ -631,13 +629,11 @@ public class PhotonPlayerManager : MonoBehaviour
             rotationTemp = selectedCommanderUnit.commanderRotation + sentryRotation;
         }
 
-        Quaternion rotationTemp3 = Quaternion.Euler(0, 0, rotationTemp);
-
-        var sentryUnitLeft = Instantiate(commanderSentry, Vector3.zero, rotationTemp3);
+        var sentryUnitLeft = Instantiate(commanderSentry, Vector3.zero, Quaternion.Euler(0, 0, rotationTemp));
 
         sentryUnitLeft.transform.GetChild(0).localPosition = new Vector2(0, commanderPosTemp - sentryOffset);
         ApplySentryStats(sentryUnitLeft, selectedCommander, commanderPosTemp, rotationTemp);
-        sentryUnitLeft.transform.GetChild(0).transform.GetChild(0).GetComponent<SpriteRenderer>().flipX = true; ;
+        sentryUnitLeft.transform.GetChild(0).transform.GetChild(0).GetComponent<SpriteRenderer>().flipX = true;
         sentryUnitLeft.transform.GetChild(0).GetComponent<UnitManager>().clockwise = false;
 
         //******* ADD UNITS TO POOL *******

@@ -101,24 +101,16 @@ public class QuickStartRoomController : MonoBehaviourPunCallbacks
         switch (CrossSceneStaticInfo.CommanderSelection)
         {
             case 0:
-                Hashtable hashTable_1 = new Hashtable();
-                hashTable_1.Add("commander", 0);
-                ht = hashTable_1;
+                ht.Add("commander", 0);
                 break;
             case 1:
-                Hashtable hashTable_2 = new Hashtable();
-                hashTable_2.Add("commander", 1);
-                ht = hashTable_2;
+                ht.Add("commander", 1);
                 break;
             case 2:
-                Hashtable hashTable_3 = new Hashtable();
-                hashTable_3.Add("commander", 2);
-                ht = hashTable_3;
+                ht.Add("commander", 2);
                 break;
             default:
-                Hashtable hashTable_4 = new Hashtable();
-                hashTable_4.Add("commander", 999);
-                ht = hashTable_4;
+                ht.Add("commander", 999);
                 break;
         }
 
@@ -228,19 +220,13 @@ public class QuickStartRoomController : MonoBehaviourPunCallbacks
         switch (commander)
         {
             case 0:
-                Hashtable hashTable_1 = new Hashtable();
-                hashTable_1.Add("g", value);
-                ht = hashTable_1;
+                ht.Add("g", value);
                 break;
             case 1:
-                Hashtable hashTable_2 = new Hashtable();
-                hashTable_2.Add("b", value);
-                ht = hashTable_2;
+                ht.Add("b", value);
                 break;
             case 2:
-                Hashtable hashTable_3 = new Hashtable();
-                hashTable_3.Add("r", value);
-                ht = hashTable_3;
+                ht.Add("r", value);
                 break;
         }
 

@@ -570,8 +570,7 @@ public class UnitManager : MonoBehaviour
     {
         var target = new List<GameObject>();
         //Find sections
-        int temp = unitSecLoc;
-        switch (temp)
+        switch (unitSecLoc)
         {
             case 0:
                 rightSec = 23;
@@ -668,8 +667,7 @@ public class UnitManager : MonoBehaviour
                 }
                 break;
         }
-        temp = target.Count;
-        if (temp.Equals(0))
+        if (target.Count.Equals(0))
         {
             SetDefaultState();
         }
@@ -1218,8 +1216,7 @@ public class UnitManager : MonoBehaviour
                 actionTimer += UNIT_ACTION_SPEED;
                 if (actionTimer >= timeBetweenAttacks)
                 {
-                    FInt temp = FInt.Create(thisUnitStats.customUpgradeLevel + 1);
-                    targetUnitStats.SetStunned(temp);
+                    targetUnitStats.SetStunned(FInt.Create(thisUnitStats.customUpgradeLevel + 1));
                     targetUnitStats.incomingStun -= 1;
                     audioManager.UnitSound(z, "projectile", 2);
                     actionTimer = FInt._0;

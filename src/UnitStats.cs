@@ -118,8 +118,7 @@ public class UnitStats : MonoBehaviour
             switch (aTag)
             {
                 case Enums.Tag.Green:
-                    FInt temp = FInt.Create(upgradeAmount) * FInt._0p5;
-                    damage += temp.ToInt();
+                    damage += (FInt.Create(upgradeAmount) * FInt._0p5).ToInt();
                     break;
                 case Enums.Tag.Red:
                     damage += upgradeAmount;
@@ -169,8 +168,7 @@ public class UnitStats : MonoBehaviour
             switch (unitManager.unitTag)
             {
                 case Enums.Tag.Green:
-                    FInt temp = FInt.Create(upgradeAmount) * FInt._0p5;
-                    damage -= temp.ToInt();
+                    damage -= (FInt.Create(upgradeAmount) * FInt._0p5).ToInt();
                     break;
                 case Enums.Tag.Blue:
                     damage -= upgradeAmount;
@@ -193,8 +191,7 @@ public class UnitStats : MonoBehaviour
 
         if (unitId.Equals(102) && customUpgradeLevel > 0)
         {
-            FInt temp = FInt.Create(damage) * FInt.Create(customUpgradeLevel) * FInt._0p1;
-            damage -= temp.ToInt();
+            damage -= (FInt.Create(damage) * FInt.Create(customUpgradeLevel) * FInt._0p1).ToInt();
         }
 
         if (sand && (UnityEngine.Random.Range(0, 10) < 8))
@@ -225,8 +222,7 @@ public class UnitStats : MonoBehaviour
 
         if (leafed > 0)
         {
-            int temp5 = leafed * 15;
-            if (UnityEngine.Random.Range(0, 100) < temp5)
+            if (UnityEngine.Random.Range(0, 100) < leafed * 15)
             {
                 damage = 0;
             }
