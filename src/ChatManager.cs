@@ -91,13 +91,13 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 
     private void DisplayChat()
     {
-        string temp = "";
+        string chatText = "";
         for (int i = 0; i < messageList.Count; i++)
         {
-            temp += "\n" + messageList[i];
+            chatText += "\n" + messageList[i];
         }
-        temp += "\n";
-        chatDisplay.text = temp;
+        chatText += "\n";
+        chatDisplay.text = chatText;
     }
 
     public void DebugReturn(ExitGames.Client.Photon.DebugLevel level, string message)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class GameTurnTerrain
 {
-    public Enums.Tag check;
+    public Enums.Tag tagCheck;
 
-    public int num;
+    public int secNum;
 }

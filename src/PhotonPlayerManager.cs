@@ -591,11 +591,11 @@ public class PhotonPlayerManager : MonoBehaviour
     private void SpawnCommander(int selectedCommander)
     {
         Commander selectedCommanderUnit = commander[selectedCommander];
-        var companderUnitPrefab = selectedCommanderUnit.commanderPrefab;
+        var commanderUnitPrefab = selectedCommanderUnit.commanderPrefab;
         Quaternion initialCameraRot = Quaternion.Euler(0, 0, selectedCommanderUnit.commanderRotation);
         int commanderPosTemp = selectedCommanderUnit.commanderPosition;
 
-        var commanderUnit = Instantiate(companderUnitPrefab, Vector3.zero, initialCameraRot);
+        var commanderUnit = Instantiate(commanderUnitPrefab, Vector3.zero, initialCameraRot);
 
         commanderUnit.transform.GetChild(0).localPosition = new Vector2(0, commanderPosTemp);
         ApplyCommanderStats(commanderUnit, selectedCommander, commanderPosTemp, selectedCommanderUnit.commanderRotation);
@@ -896,23 +896,23 @@ public class PhotonPlayerManager : MonoBehaviour
                 switch (eventCommander)
                 {
                     case 0:
-                        gameTurnTerrain.check = Enums.Tag.Green;
-                        gameTurnTerrain.num = eventTerrain[i];
+                        gameTurnTerrain.tagCheck = Enums.Tag.Green;
+                        gameTurnTerrain.secNum = eventTerrain[i];
                         break;
                     case 1:
-                        gameTurnTerrain.check = Enums.Tag.Blue;
-                        gameTurnTerrain.num = eventTerrain[i];
+                        gameTurnTerrain.tagCheck = Enums.Tag.Blue;
+                        gameTurnTerrain.secNum = eventTerrain[i];
                         break;
                     case 2:
-                        gameTurnTerrain.check = Enums.Tag.Red;
-                        gameTurnTerrain.num = eventTerrain[i];
+                        gameTurnTerrain.tagCheck = Enums.Tag.Red;
+                        gameTurnTerrain.secNum = eventTerrain[i];
                         break;
                     default:
                         break;
                 }
 
                 // Same order on every client, however the events arrived: a turn's claims by commander
-                int at = photonPlayerSpells.pendingTerrain.FindIndex(p => p.Item1 == turnSpawn && p.Item2.check > gameTurnTerrain.check);
+                int at = photonPlayerSpells.pendingTerrain.FindIndex(p => p.Item1 == turnSpawn && p.Item2.tagCheck > gameTurnTerrain.tagCheck);
                 photonPlayerSpells.pendingTerrain.Insert(at < 0 ? photonPlayerSpells.pendingTerrain.Count : at, new System.Tuple<long, GameTurnTerrain>(turnSpawn, gameTurnTerrain));
             }
         }
@@ -1075,14 +1075,14 @@ public class PhotonPlayerManager : MonoBehaviour
     }
 
     // Event for receiving lockstep information from players
-    private void OnEvent(EventData obj)
+    private void OnEvent(EventData photonEvent)
     {
         if (photonView.IsMine)
         {
-            if (obj.Code == CrossSceneStaticInfo.LOCKSTEPTURN) //This is the pending actions event. turnspawn is always gamemanager.turn + 2;
+            if (photonEvent.Code == CrossSceneStaticInfo.LOCKSTEPTURN) //This is the pending actions event. turnspawn is always gamemanager.turn + 2;
             {
                 //Put these options into slots
-                object[] data = (object[])obj.CustomData;
+                object[] data = (object[])photonEvent.CustomData;
                 //Player Commander
                 int eventCommander = (int)data[0];
 
@@ -1119,21 +1119,21 @@ public class PhotonPlayerManager : MonoBehaviour
 
 
             }
-            else if (obj.Code == CrossSceneStaticInfo.EVENT_CONFIRM) //This is the confirmation event. 
+            else if (photonEvent.Code == CrossSceneStaticInfo.EVENT_CONFIRM) //This is the confirmation event. 
             {
-                object[] data = (object[])obj.CustomData;
+                object[] data = (object[])photonEvent.CustomData;
 
-                int EvenCommander = (int)data[0];
+                int eventCommander = (int)data[0];
 
                 long eventGameTurn = (long)data[1];
 
                 int localCommander = (int)data[2];
 
-                ConfirmPlayers(localCommander, EvenCommander, eventGameTurn);
+                ConfirmPlayers(localCommander, eventCommander, eventGameTurn);
             }
-            else if (obj.Code == CrossSceneStaticInfo.UPGRADE_PASSIVE) //Share Passive Information For Display
+            else if (photonEvent.Code == CrossSceneStaticInfo.UPGRADE_PASSIVE) //Share Passive Information For Display
             {
-                object[] data = (object[])obj.CustomData;
+                object[] data = (object[])photonEvent.CustomData;
 
                 string passiveName = (string)data[0];
 

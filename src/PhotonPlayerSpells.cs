@@ -461,11 +461,11 @@ public class PhotonPlayerSpells : MonoBehaviour
     // Actually change this terrain to pass back to the GameManager
     private void ActuallyChangeTerrain(GameTurnTerrain gameTurnTerrain)
     {
-        TerrainSection ts = terrainSections[gameTurnTerrain.num];
-        ts.ChangeTerrainType(gameTurnTerrain.check);
+        TerrainSection ts = terrainSections[gameTurnTerrain.secNum];
+        ts.ChangeTerrainType(gameTurnTerrain.tagCheck);
 
         // add any defense points
-        switch (gameTurnTerrain.check)
+        switch (gameTurnTerrain.tagCheck)
         {
             case Enums.Tag.Green:
                 ts.TerrainDefenseOn(upgradeTracker.greenDefenseUp);
@@ -479,7 +479,7 @@ public class PhotonPlayerSpells : MonoBehaviour
         }
 
         // Trigger audio
-        FInt sectionZ = terrainManager.sectionZ[gameTurnTerrain.num] + FInt.Create(7.5);
+        FInt sectionZ = terrainManager.sectionZ[gameTurnTerrain.secNum] + FInt.Create(7.5);
         audioManager.TerrainSound(sectionZ, "terrain");
 
         if (CrossSceneStaticInfo.tutorialInProgress)

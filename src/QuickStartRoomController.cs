@@ -275,24 +275,24 @@ public class QuickStartRoomController : MonoBehaviourPunCallbacks
         }
     }
 
-    private void PlayerReady(int commander, bool value, int num)
+    private void PlayerReady(int commander, bool value, int actorNum)
     {
         switch(commander)
         {
             case 0:
                 greenPlayer = value;
                 ChangeImages();
-                greenActorNum = num;
+                greenActorNum = actorNum;
                 break;
             case 1:
                 bluePlayer = value;
                 ChangeImages();
-                blueActorNum = num;
+                blueActorNum = actorNum;
                 break;
             case 2:
                 redPlayer = value;
                 ChangeImages();
-                redActorNum = num;
+                redActorNum = actorNum;
                 break;
         }
         CheckReadyPlayers();

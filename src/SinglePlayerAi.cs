@@ -396,8 +396,8 @@ public class SinglePlayerAi : MonoBehaviour
         }
 
         GameTurnTerrain gameTurnTerrain = new GameTurnTerrain();
-        gameTurnTerrain.check = tags[c];
-        gameTurnTerrain.num = section;
+        gameTurnTerrain.tagCheck = tags[c];
+        gameTurnTerrain.secNum = section;
         photonPlayerSpells.pendingTerrain.Add(new System.Tuple<long, GameTurnTerrain>(photonPlayerManager.gameTurn + 2, gameTurnTerrain));
 
         claimTime[c] = FInt.Create(spell.spellCooldown);

@@ -372,7 +372,7 @@ public class UnitManager : MonoBehaviour
 
     private void FindNearbyAllies()
     {
-        var target = new List<GameObject>();
+        var targets = new List<GameObject>();
         //Find sections
         switch (unitSecLoc)
         {
@@ -397,30 +397,30 @@ public class UnitManager : MonoBehaviour
                 {
                     if (terrainManager.terrainSections[rightSec].greenUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
+                        targets.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
                     }
                     if (terrainManager.terrainSections[unitSecLoc].greenUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
+                        targets.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
                     }
                     if (terrainManager.terrainSections[leftSec].greenUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
+                        targets.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
                     }
                 }
                 else
                 {
                     if (terrainManager.terrainSections[leftSec].greenUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
+                        targets.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
                     }
                     if (terrainManager.terrainSections[unitSecLoc].greenUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
+                        targets.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
                     }
                     if (terrainManager.terrainSections[rightSec].greenUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
+                        targets.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
                     }
                 }
                 break;
@@ -429,30 +429,30 @@ public class UnitManager : MonoBehaviour
                 {
                     if (terrainManager.terrainSections[rightSec].blueUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
+                        targets.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
                     }
                     if (terrainManager.terrainSections[unitSecLoc].blueUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
+                        targets.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
                     }
                     if (terrainManager.terrainSections[leftSec].blueUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
+                        targets.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
                     }
                 }
                 else
                 {
                     if (terrainManager.terrainSections[leftSec].blueUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
+                        targets.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
                     }
                     if (terrainManager.terrainSections[unitSecLoc].blueUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
+                        targets.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
                     }
                     if (terrainManager.terrainSections[rightSec].blueUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
+                        targets.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
                     }
                 }
                 break;
@@ -461,48 +461,48 @@ public class UnitManager : MonoBehaviour
                 {
                     if (terrainManager.terrainSections[rightSec].redUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[rightSec].redUnits);
+                        targets.AddRange(terrainManager.terrainSections[rightSec].redUnits);
                     }
                     if (terrainManager.terrainSections[unitSecLoc].redUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
+                        targets.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
                     }
                     if (terrainManager.terrainSections[leftSec].redUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[leftSec].redUnits);
+                        targets.AddRange(terrainManager.terrainSections[leftSec].redUnits);
                     }
                 }
                 else
                 {
                     if (terrainManager.terrainSections[leftSec].redUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[leftSec].redUnits);
+                        targets.AddRange(terrainManager.terrainSections[leftSec].redUnits);
                     }
                     if (terrainManager.terrainSections[unitSecLoc].redUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
+                        targets.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
                     }
                     if (terrainManager.terrainSections[rightSec].redUnits.Count > 0)
                     {
-                        target.AddRange(terrainManager.terrainSections[rightSec].redUnits);
+                        targets.AddRange(terrainManager.terrainSections[rightSec].redUnits);
                     }
                 }
                 break;
         }
 
-        if (target.Count < 2 && !enemyInRange)
+        if (targets.Count < 2 && !enemyInRange)
         {
             SetDefaultState();
         }
         else
         {
-            FindBestSupportTarget(target);
+            FindBestSupportTarget(targets);
         }
     }
 
     private void FindBestSupportTarget(List<GameObject> targets)
     {
-        bool target = false;
+        bool targetFound = false;
         for (int i = 0; i < targets.Count; i++)
         {
             FInt targetPreviousZ = targets[i].GetComponentInChildren<UnitManager>().previousZ;
@@ -528,26 +528,26 @@ public class UnitManager : MonoBehaviour
                             //Thorns Guardian
                             if (target_unitStats.thornsLevel.Equals(0) && target_unitStats.incomingSupportBuff.Equals(0))
                             {
-                                target = true;
+                                targetFound = true;
                             }
                             break;
                         case 104:
                             //Revive Clergywoman
                             if (target_unitStats.currentHealth < target_unitStats.startingHealth && target_unitStats.incomingSupportBuff < 3)
                             {
-                                target = true;
+                                targetFound = true;
                             }
                             break;
                         case 204:
                             //Smolder Ninja
                             if (target_unitStats.smolderLevel.Equals(0) && target_unitStats.incomingSupportBuff.Equals(0) && !target_unitStats.smolderCheatdeath)
                             {
-                                target = true;
+                                targetFound = true;
                             }
                             break;
                     }
 
-                    if (target)
+                    if (targetFound)
                     {
                         this.target = targets[i].transform.GetChild(0).transform;
                         targetUnitStats = target_unitStats;
@@ -560,7 +560,7 @@ public class UnitManager : MonoBehaviour
         }
 
         //If you have a target, attack it
-        if (target)
+        if (targetFound)
         {
             CombatStateAndAnimations(Enums.CombatState.Casting);
         }
@@ -568,7 +568,7 @@ public class UnitManager : MonoBehaviour
 
     private void FindNearbyEnemies()
     {
-        var target = new List<GameObject>();
+        var targets = new List<GameObject>();
         //Find sections
         switch (unitSecLoc)
         {
@@ -591,97 +591,97 @@ public class UnitManager : MonoBehaviour
             case Enums.Tag.Green:
                 if (terrainManager.terrainSections[unitSecLoc].blueUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
+                    targets.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
                 }
                 if (terrainManager.terrainSections[unitSecLoc].redUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
+                    targets.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
                 }
                 if (terrainManager.terrainSections[rightSec].blueUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
+                    targets.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
                 }
                 if (terrainManager.terrainSections[rightSec].redUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[rightSec].redUnits);
+                    targets.AddRange(terrainManager.terrainSections[rightSec].redUnits);
                 }
                 if (terrainManager.terrainSections[leftSec].blueUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
+                    targets.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
                 }
                 if (terrainManager.terrainSections[leftSec].redUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[leftSec].redUnits);
+                    targets.AddRange(terrainManager.terrainSections[leftSec].redUnits);
                 }
                 break;
             case Enums.Tag.Blue:
                 if (terrainManager.terrainSections[unitSecLoc].redUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
+                    targets.AddRange(terrainManager.terrainSections[unitSecLoc].redUnits);
                 }
                 if (terrainManager.terrainSections[unitSecLoc].greenUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
+                    targets.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
                 }
                 if (terrainManager.terrainSections[rightSec].redUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[rightSec].redUnits);
+                    targets.AddRange(terrainManager.terrainSections[rightSec].redUnits);
                 }
                 if (terrainManager.terrainSections[rightSec].greenUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
+                    targets.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
                 }
                 if (terrainManager.terrainSections[leftSec].redUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[leftSec].redUnits);
+                    targets.AddRange(terrainManager.terrainSections[leftSec].redUnits);
                 }
                 if (terrainManager.terrainSections[leftSec].greenUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
+                    targets.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
                 }
                 break;
             case Enums.Tag.Red:
                 if (terrainManager.terrainSections[unitSecLoc].greenUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
+                    targets.AddRange(terrainManager.terrainSections[unitSecLoc].greenUnits);
                 }
                 if (terrainManager.terrainSections[unitSecLoc].blueUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
+                    targets.AddRange(terrainManager.terrainSections[unitSecLoc].blueUnits);
                 }
                 if (terrainManager.terrainSections[rightSec].greenUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
+                    targets.AddRange(terrainManager.terrainSections[rightSec].greenUnits);
                 }
                 if (terrainManager.terrainSections[rightSec].blueUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
+                    targets.AddRange(terrainManager.terrainSections[rightSec].blueUnits);
                 }
                 if (terrainManager.terrainSections[leftSec].greenUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
+                    targets.AddRange(terrainManager.terrainSections[leftSec].greenUnits);
                 }
                 if (terrainManager.terrainSections[leftSec].blueUnits.Count > 0)
                 {
-                    target.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
+                    targets.AddRange(terrainManager.terrainSections[leftSec].blueUnits);
                 }
                 break;
         }
-        if (target.Count.Equals(0))
+        if (targets.Count.Equals(0))
         {
             SetDefaultState();
         }
         else if (spellCasterUnit)
         {
-            FindBestSpellTarget(target);
+            FindBestSpellTarget(targets);
         }
         else if (supportUnit)
         {
-            FindInRangeEnemies(target);
+            FindInRangeEnemies(targets);
         }
         else if (assassinUnit)
         {
-            FindBestAssassinTarget(target);
+            FindBestAssassinTarget(targets);
         }
     }
 
@@ -721,7 +721,7 @@ public class UnitManager : MonoBehaviour
 
     private void FindBestSpellTarget(List<GameObject> targets)
     {
-        bool target = false;
+        bool targetFound = false;
         Transform bestSecondaryTarget = null;
         for (int i = 0; i < targets.Count; i++)
         {
@@ -748,26 +748,26 @@ public class UnitManager : MonoBehaviour
                             //Toxic Shaman
                             if (target_unitStats.poisonLevel.Equals(0) && target_unitStats.incomingPoison.Equals(0))
                             {
-                                target = true;
+                                targetFound = true;
                             }
                             break;
                         case 105:
                             //Diamond Wizard
                             if (target_unitStats.shatterLevel.Equals(0) && target_unitStats.incomingShatter.Equals(0))
                             {
-                                target = true;
+                                targetFound = true;
                             }
                             break;
                         case 205:
                             //Storm Bard
                             if (!target_unitStats.stunned && target_unitStats.incomingStun.Equals(0))
                             {
-                                target = true;
+                                targetFound = true;
                             }
                             break;
                     }
 
-                    if (target)
+                    if (targetFound)
                     {
                         this.target = targets[i].transform.GetChild(0).transform;
                         targetUnitStats = this.target.GetComponent<UnitStats>();
@@ -794,7 +794,7 @@ public class UnitManager : MonoBehaviour
             }
         }
 
-        if (bestSecondaryTarget != null && !target)
+        if (bestSecondaryTarget != null && !targetFound)
         {
             this.target = bestSecondaryTarget;
             this.targetUnitStats = this.target.GetComponent<UnitStats>();

@@ -280,10 +280,10 @@ public class UnitStats : MonoBehaviour
         {
             if (currentHealth + amount > startingHealth)
             {
-                int temp = startingHealth - currentHealth;
+                int healed = startingHealth - currentHealth;
 
                 currentHealth = startingHealth;
-                DecreaseIncomingDamage(temp);
+                DecreaseIncomingDamage(healed);
             }
             else
             {
