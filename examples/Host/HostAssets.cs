@@ -8,7 +8,7 @@ public static class HostAssets
 {
     public static readonly string[] CommanderNames = { "Nature", "Frost", "Fire" };
     public static readonly string[] UnitTags = { "GreenUnit", "BlueUnit", "RedUnit" };
-    // PLAN §1: Green's start section 0 at z=0, Red's 8 at z=120, Blue's 16 at z=240
+    // Green's start section 0 at z=0, Red's 8 at z=120, Blue's 16 at z=240
     public static readonly int[] Rotations = { 0, 240, 120 };
     // Radius of the marching rows (UnitManager.RenderOrder sorts units between y 35 and 37)
     public const int CommanderPosition = 36;

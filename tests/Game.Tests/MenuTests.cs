@@ -1,4 +1,4 @@
-// The main menu's jobs, played as a player: pick commander and mode, the spell/passive loadout, options, quit,
+// The main menu's features, played as a player: pick commander and mode, the spell/passive loadout, options, quit,
 // connect and change region, quick-start matchmaking with the waiting room, and the single-player start.
 using System.Linq;
 using ExitGames.Client.Photon;

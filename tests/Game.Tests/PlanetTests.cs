@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The planet's jobs: claim terrain, spells and cooldowns, era, upgrades, passives, income and capture points,
+// The planet's features: claim terrain, spells and cooldowns, era, upgrades, passives, income and capture points,
 // the AI opponents; and the rules they rest on (capture, income, spell cast rules).
 public class PlanetTests
 {
@@ -104,7 +104,7 @@ public class PlanetTests
         return units;
     }
 
-    // ---------- jobs ----------
+    // ---------- features ----------
 
     [Fact]
     public void ClaimTerrain_StartSectionThenNeighbours_NotFarOrDefended_SlotCoolsDown()
