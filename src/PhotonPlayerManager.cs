@@ -592,10 +592,10 @@ public class PhotonPlayerManager : MonoBehaviour
     {
         Commander selectedCommanderUnit = commander[selectedCommander];
         var commanderUnitPrefab = selectedCommanderUnit.commanderPrefab;
-        Quaternion initialCameraRot = Quaternion.Euler(0, 0, selectedCommanderUnit.commanderRotation);
+        Quaternion commanderRot = Quaternion.Euler(0, 0, selectedCommanderUnit.commanderRotation);
         int commanderPosTemp = selectedCommanderUnit.commanderPosition;
 
-        var commanderUnit = Instantiate(commanderUnitPrefab, Vector3.zero, initialCameraRot);
+        var commanderUnit = Instantiate(commanderUnitPrefab, Vector3.zero, commanderRot);
 
         commanderUnit.transform.GetChild(0).localPosition = new Vector2(0, commanderPosTemp);
         ApplyCommanderStats(commanderUnit, selectedCommander, commanderPosTemp, selectedCommanderUnit.commanderRotation);
