@@ -2140,13 +2140,7 @@ public class UnitManager : MonoBehaviour
         actionTimer = FInt._0;
         stunTimer = FInt._0;
         sparkTimer = FInt._0;
-        leafTimer = FInt._0;
-        thornsTimer = FInt._0;
-        poisonTimer = FInt._0;
-        shatterTimer = FInt._0;
-        smolderBuffTimer = FInt._0;
         smolderCheatdeathTimer = FInt._0;
-        goingToDieTimer = FInt._0;
         hotDotTimer = FInt._0;
         terrainBuffCheck = Enums.Tag.Yellow;
 
